@@ -1,0 +1,24 @@
+using Newtonsoft.Json.Linq;
+using Pims;
+using Pims.Web.Authentication;
+using System.Web.Http;
+
+namespace Renraro.APIService.Controllers
+{
+    public class GetVersionController : BaseController
+    {
+        /// <summary>
+        /// Needs authentication even though it only reports the version.
+        /// </summary>
+        [RenraroApiAuthentication]
+        [HttpGet]
+        [Route("get-version")]
+        public JObject GetVersion()
+        {
+            // The named version is formatted as a string, and the response is a single field,
+            // pimsVersion.
+            string pimsVersion = string.Format("{0}", APP.NamedVersion);
+            return JObject.FromObject(new { pimsVersion });
+        }
+    }
+}
