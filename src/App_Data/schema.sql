@@ -16,3 +16,20 @@ CREATE TABLE IF NOT EXISTS actions_queue (
 	input_xml text,
 	created timestamp NOT NULL DEFAULT now()
 );
+
+CREATE TABLE IF NOT EXISTS items (
+	id serial PRIMARY KEY,
+	feature text NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS item_values (
+	item_id int NOT NULL REFERENCES items,
+	name text NOT NULL,
+	value text,
+	PRIMARY KEY (item_id, name)
+);
+
+CREATE TABLE IF NOT EXISTS search_queries (
+	search_item_id int PRIMARY KEY,
+	query text NOT NULL
+);
