@@ -44,6 +44,8 @@ http {
 CONF
 nohup nginx -p "$run" -c "$run/nginx.conf" > "$run/nginx.log" 2>&1 &
 echo $! > "$run/nginx.pid"
+nohup stubs/application-server.sh > "$run/application-server.log" 2>&1 &
+echo $! > "$run/application-server.pid"
 
 for i in $(seq 180); do
 	code=$(curl -s -o /dev/null -w '%{http_code}' http://127.0.0.1:8080/get-version || true)

@@ -33,3 +33,36 @@ CREATE TABLE IF NOT EXISTS search_queries (
 	search_item_id int PRIMARY KEY,
 	query text NOT NULL
 );
+
+CREATE TABLE IF NOT EXISTS binaries (
+	id uuid PRIMARY KEY,
+	variant text NOT NULL,
+	data_type text NOT NULL,
+	file_name text,
+	file_extension text,
+	modified timestamp,
+	data bytea NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS jobs (
+	id serial PRIMARY KEY,
+	job_type text NOT NULL,
+	status text NOT NULL,
+	user_id text,
+	parameters text,
+	created timestamp NOT NULL DEFAULT now()
+);
+
+CREATE TABLE IF NOT EXISTS job_operations (
+	id serial PRIMARY KEY,
+	job_id int NOT NULL REFERENCES jobs,
+	operation text NOT NULL,
+	status text NOT NULL
+);
+
+-- Written by the application server; its heartbeat is the row 'ApplicationServerHeartbeat'.
+CREATE TABLE IF NOT EXISTS job_global_settings (
+	name text PRIMARY KEY,
+	value text,
+	updated timestamp NOT NULL DEFAULT now()
+);

@@ -188,7 +188,7 @@ namespace Renraro.APIService.Controllers
                 case PApiImportDateFormat.mdy_or_d_m_y_or_m_dd_y_or_mm_dd_y:
                     return ImportDateFormat.mdy_or_d_m_y_or_m_dd_y_or_mm_dd_y;
                 case PApiImportDateFormat.mmddyyyy:
-                    return ImportDateFormat.mdy_or_d_m_y_or_m_dd_y_or_mm_dd_y;
+                    return ImportDateFormat.mmddyyyy;
                 default:
                     throw new Exception("Unknown PApiImportDateFormat '" + toDisplayStringWithNull(apiSetting) + "'");
             }

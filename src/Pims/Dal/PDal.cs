@@ -13,6 +13,8 @@ namespace Pims.Dal
 		public string ConnectionString { get; }
 
 		public Specs Specs => new Specs(ConnectionString);
+
+		public Binaries Binaries => new Binaries(ConnectionString);
 	}
 
 	/// <summary>The data of items of special features, such as saved searches.</summary>

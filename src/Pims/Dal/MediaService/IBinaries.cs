@@ -1,0 +1,11 @@
+using System;
+using Renraro.Lib.Types.BasicTypes;
+
+namespace Pims.Dal.MediaService
+{
+	/// <summary>Stored binaries.</summary>
+	public interface IBinaries
+	{
+		SaveBinaryResult SaveBinaryData(Guid binaryId, BinaryVariantState variant, byte[] data, BinaryDataType dataType, BinaryInfo info);
+	}
+}

@@ -1,0 +1,13 @@
+#!/usr/bin/env bash
+# Stand-in for the application server, another program of the product that runs the jobs. It imports
+# nothing: every few seconds it writes its heartbeat and moves queued jobs and their operations on to
+# Finished, so that clients see jobs pass through.
+export PGPASSWORD=renraro
+while true; do
+	psql -q -h localhost -U renraro -d renraro -c "
+		INSERT INTO job_global_settings (name, updated) VALUES ('ApplicationServerHeartbeat', now())
+			ON CONFLICT (name) DO UPDATE SET updated = now();
+		UPDATE job_operations SET status = 'Finished' WHERE status = 'Queued';
+		UPDATE jobs SET status = 'Finished' WHERE status = 'Queued';"
+	sleep 3
+done
