@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Npgsql;
 using Pims.Dal.MediaService;
 using Renraro.Lib.Types.BasicTypes;
@@ -28,6 +29,12 @@ namespace Pims.Dal
 				return new SaveBinaryResult { CurrentState = ProgressUpdateState.Error, Error = exception.Message };
 			}
 		}
+
+		public BinaryData GetBinaryData(Guid binaryId)
+		{
+			return Db.Query(connectionString, "SELECT file_name, data FROM binaries WHERE id = $1", binaryId)
+				.Select(r => new BinaryData { FileName = (string)r[0], Data = (byte[])r[1] }).FirstOrDefault();
+		}
 	}
 
 	/// <summary>The file a binary came from.</summary>
@@ -43,6 +50,13 @@ namespace Pims.Dal
 		public bool IsOriginal { get; }
 		public string FileExtension { get; set; }
 		public DateTime ModifiedDate { get; set; }
+	}
+
+	/// <summary>A stored binary and the name of the file it came from.</summary>
+	public class BinaryData
+	{
+		public string FileName { get; set; }
+		public byte[] Data { get; set; }
 	}
 
 	public class SaveBinaryResult

@@ -7,5 +7,8 @@ namespace Pims.Dal.MediaService
 	public interface IBinaries
 	{
 		SaveBinaryResult SaveBinaryData(Guid binaryId, BinaryVariantState variant, byte[] data, BinaryDataType dataType, BinaryInfo info);
+
+		/// <summary>The binary, or null if there is none with that id.</summary>
+		BinaryData GetBinaryData(Guid binaryId);
 	}
 }
