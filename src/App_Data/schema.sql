@@ -66,3 +66,10 @@ CREATE TABLE IF NOT EXISTS job_global_settings (
 	value text,
 	updated timestamp NOT NULL DEFAULT now()
 );
+
+-- Report definitions: the file name (without extension) and the title of the report.
+CREATE TABLE IF NOT EXISTS reports (
+	id serial PRIMARY KEY,
+	name text NOT NULL,
+	title text NOT NULL
+);
