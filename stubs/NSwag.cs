@@ -67,13 +67,15 @@ namespace NSwag.AspNet.Owin
 				{
 					context.Response.ContentType = "application/json";
 					context.Response.Write(document.Value);
+					return true;
 				}
-				else if (path == "/swagger")
+				if (path == "/swagger")
 				{
 					context.Response.ContentType = "text/html";
 					context.Response.Write("<!DOCTYPE html><html><head><title>API documentation</title></head><body><a href=\"/swagger/v1/swagger.json\">OpenAPI document</a></body></html>");
+					return true;
 				}
-				return path == "/swagger" || path == "/swagger/v1/swagger.json";
+				return false;
 			});
 			return app;
 		}

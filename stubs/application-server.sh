@@ -7,8 +7,7 @@ while true; do
 	psql -q -h localhost -U renraro -d renraro -c "
 		INSERT INTO job_global_settings (name, updated) VALUES ('ApplicationServerHeartbeat', now())
 			ON CONFLICT (name) DO UPDATE SET updated = now();
-		UPDATE job_operations SET status = 'Finished' WHERE status = 'Queued'
-			AND job_id IN (SELECT id FROM jobs WHERE created < now() - interval '2 seconds');
-		UPDATE jobs SET status = 'Finished' WHERE status = 'Queued' AND created < now() - interval '2 seconds';"
+		WITH finished AS (UPDATE jobs SET status = 'Finished' WHERE status = 'Queued' AND created < now() - interval '2 seconds' RETURNING id)
+			UPDATE job_operations SET status = 'Finished' WHERE job_id IN (SELECT id FROM finished);"
 	sleep 3
 done
