@@ -209,7 +209,7 @@ namespace Renraro.APIService.Controllers
 
 		private void throwIfParametersDoNotValidate(PApiImportParameters importParameters)
 		{
-			if (importParameters.ImportFileGuid == Guid.Empty)
+			if (importParameters == null || importParameters.ImportFileGuid == Guid.Empty)
 			{
 				throw new ArgumentException("Import File BinaryId may not be the empty guid");
 			}
