@@ -25,19 +25,19 @@ namespace Renraro.APIService.Controllers
                     adminUserProfileItemId: null,
                     importMappings: null,
                     commandTimeout: apiSettings.CommandTimeout,
-                    newItemHandling: ConvertFromApiSettting(apiSettings.NewItemHandling),
-                    emptyCellHandling: ConvertFromApiSettting(apiSettings.EmptyCellHandling),
-                    multiValueHandling: ConvertFromApiSettting(apiSettings.MultiValueHandling),
-                    unknownSelectableValueHandling: ConvertFromApiSettting(apiSettings.UnknownSelectableValueHandling),
+                    newItemHandling: ConvertFromApiSetting(apiSettings.NewItemHandling),
+                    emptyCellHandling: ConvertFromApiSetting(apiSettings.EmptyCellHandling),
+                    multiValueHandling: ConvertFromApiSetting(apiSettings.MultiValueHandling),
+                    unknownSelectableValueHandling: ConvertFromApiSetting(apiSettings.UnknownSelectableValueHandling),
                     ambiguousSelectableValueHandling: null,
-                    validationViolationHandling: ConvertFromApiSettting(apiSettings.ValidationViolationHandling),
+                    validationViolationHandling: ConvertFromApiSetting(apiSettings.ValidationViolationHandling),
                     binaryCantRetrieveHandling: null,
                     alreadyExistingBinariesHandling: null,
-                    emptyDataTableHandling: ConvertFromApiSettting(apiSettings.EmptyDataTableHandling),
+                    emptyDataTableHandling: ConvertFromApiSetting(apiSettings.EmptyDataTableHandling),
                     readExistingSelectableValuesHandling: null,
-                    operatingMode: ConvertFromApiSettting(apiSettings.OperatingMode),
-                    dateFormat: ConvertFromApiSettting(apiSettings.DateFormat),
-                    numberFormat: ConvertFromApiSettting(apiSettings.NumberFormat)
+                    operatingMode: ConvertFromApiSetting(apiSettings.OperatingMode),
+                    dateFormat: ConvertFromApiSetting(apiSettings.DateFormat),
+                    numberFormat: ConvertFromApiSetting(apiSettings.NumberFormat)
                     );
         }
 
@@ -46,7 +46,7 @@ namespace Renraro.APIService.Controllers
         /// member of the same name. Any other value throws, so an enum member added to one side
         /// without a matching case fails at run time.
         /// </summary>
-        private static NewItemHandling? ConvertFromApiSettting(PApiNewItemHandling? apiSetting)
+        private static NewItemHandling? ConvertFromApiSetting(PApiNewItemHandling? apiSetting)
         {
             switch (apiSetting)
             {
@@ -65,7 +65,7 @@ namespace Renraro.APIService.Controllers
             }
         }
 
-        private static EmptyCellHandling? ConvertFromApiSettting(PApiEmptyCellHandling? apiSetting)
+        private static EmptyCellHandling? ConvertFromApiSetting(PApiEmptyCellHandling? apiSetting)
         {
             switch (apiSetting)
             {
@@ -80,7 +80,7 @@ namespace Renraro.APIService.Controllers
             }
         }
 
-        private static MultiValueHandling? ConvertFromApiSettting(PApiMultiValueHandling? apiSetting)
+        private static MultiValueHandling? ConvertFromApiSetting(PApiMultiValueHandling? apiSetting)
         {
             switch (apiSetting)
             {
@@ -95,7 +95,7 @@ namespace Renraro.APIService.Controllers
             }
         }
 
-        private static UnknownSelectableValueHandling? ConvertFromApiSettting(PApiUnknownSelectableValueHandling? apiSetting)
+        private static UnknownSelectableValueHandling? ConvertFromApiSetting(PApiUnknownSelectableValueHandling? apiSetting)
         {
             switch (apiSetting)
             {
@@ -112,7 +112,7 @@ namespace Renraro.APIService.Controllers
             }
         }
 
-        private static ValidationViolationHandling? ConvertFromApiSettting(PApiValidationViolationHandling? apiSetting)
+        private static ValidationViolationHandling? ConvertFromApiSetting(PApiValidationViolationHandling? apiSetting)
         {
             switch (apiSetting)
             {
@@ -129,7 +129,7 @@ namespace Renraro.APIService.Controllers
             }
         }
 
-        private static EmptyDataTableHandling? ConvertFromApiSettting(PApiEmptyDataTableHandling? apiSetting)
+        private static EmptyDataTableHandling? ConvertFromApiSetting(PApiEmptyDataTableHandling? apiSetting)
         {
             switch (apiSetting)
             {
@@ -146,7 +146,7 @@ namespace Renraro.APIService.Controllers
             }
         }
 
-        private static OperatingMode? ConvertFromApiSettting(PApiOperatingMode? apiSetting)
+        private static OperatingMode? ConvertFromApiSetting(PApiOperatingMode? apiSetting)
         {
             switch (apiSetting)
             {
@@ -165,7 +165,7 @@ namespace Renraro.APIService.Controllers
             }
         }
 
-        private static ImportDateFormat? ConvertFromApiSettting(PApiImportDateFormat? apiSetting)
+        private static ImportDateFormat? ConvertFromApiSetting(PApiImportDateFormat? apiSetting)
         {
             switch (apiSetting)
             {
@@ -198,7 +198,7 @@ namespace Renraro.APIService.Controllers
         /// A null number format stays null. Otherwise the decimal and group separators are copied
         /// as they are.
         /// </summary>
-        private static NumberFormatParams ConvertFromApiSettting(PApiNumberFormat numberFormat)
+        private static NumberFormatParams ConvertFromApiSetting(PApiNumberFormat numberFormat)
         {
             if (numberFormat == null)
             {
