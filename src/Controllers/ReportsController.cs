@@ -32,7 +32,7 @@ namespace Renraro.APIService.Controllers
 		[Route("reports/{reportId}/process")]
 		public async Task<HttpResponseMessage> ReportProcess(int reportId, [FromUri]string id, [FromBody]ReportParameters[] parameters, [FromUri]string language = null, [FromUri]string streamtype = "pdf", [FromUri]string quality = null, [FromUri]string action = null, [FromUri]string saveFilename = null)
 		{
-			ArgumentValidation.ThrowIfLargerThan(language?.Length, 7, nameof(language), "The specified language is invalid.");
+			ArgumentValidation.ThrowIfLargerThan(language?.Length, LanguageParameterMaxLength, nameof(language), "The specified language is invalid.");
 
 			var serverResult = await new ReportServer().ProcessRequestAsync(reportId, id, language, parameters, streamtype, quality, action, saveFilename);
 
