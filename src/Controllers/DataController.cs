@@ -76,10 +76,10 @@ namespace Renraro.APIService.Controllers
                 }
 
                 // This counts the paging parameters that were supplied, so it is 0, 1 or 2.
-                int nullParameterCount = new[] { index.HasValue, maxCount.HasValue }.Count(b => b);
+                int suppliedParameterCount = new[] { index.HasValue, maxCount.HasValue }.Count(b => b);
                 // Paging needs both values. Exactly one of them is rejected, and neither of them
                 // means no paging.
-                if (nullParameterCount == 1)
+                if (suppliedParameterCount == 1)
                 {
                     return Request.CreateResponse(HttpStatusCode.BadRequest, "Parameters index and maxCount are required together! Use both or none, to determine pageing in the query!");
                 }
