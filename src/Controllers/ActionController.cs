@@ -31,7 +31,7 @@ namespace Renraro.APIService.Controllers
                 // The input is passed to the queue as XML converted from the JSON. A JSON object
                 // with more than one top-level property cannot become a single XML root, and the
                 // conversion throws.
-                actionInputXml = JsonConvert.DeserializeXNode(actionInput?.ToString());
+                actionInputXml = JsonConvert.DeserializeXNode(actionInput.ToString());
             }
 
             // The response has one field, actionQueueId, which is the identifier returned by the

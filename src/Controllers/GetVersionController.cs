@@ -15,9 +15,8 @@ namespace Renraro.APIService.Controllers
         [Route("get-version")]
         public JObject GetVersion()
         {
-            // The named version is formatted as a string, and the response is a single field,
-            // pimsVersion.
-            string pimsVersion = string.Format("{0}", APP.NamedVersion);
+            // The response is a single field, pimsVersion, holding the named version.
+            string pimsVersion = APP.NamedVersion;
             return JObject.FromObject(new { pimsVersion });
         }
     }

@@ -1,4 +1,5 @@
-using System; using System.Linq;
+using System;
+using System.Linq;
 using System.Net.Http;
 using System.Web.Http;
 using System.Threading;
@@ -52,9 +53,7 @@ namespace Renraro.APIService.Controllers
 			var queryString = HttpContext.Current.Request.QueryString;
 			var parameters = MediaServiceHelper.GetRequestParameters(queryString, binaryId, fileName);
 
-			var response = await processRequestAsync(Request, parameters, RequestType.File, cancellationToken);
-
-			return response;
+			return await processRequestAsync(Request, parameters, RequestType.File, cancellationToken);
 		}
 
 		/// <summary>
@@ -102,15 +101,12 @@ namespace Renraro.APIService.Controllers
 			fileName = System.IO.Path.GetFileNameWithoutExtension(fileName);
 			var httpContext = HttpContext.Current;
 			var parameters = MediaServiceHelper.GetRequestParameters(httpContext.Request.QueryString, binaryId, fileName);
-			var response = await processRequestAsync(Request, parameters, requestType, cancellationToken);
-
-			return response;
+			return await processRequestAsync(Request, parameters, requestType, cancellationToken);
 		}
 
 		private async Task<HttpResponseMessage> processRequestAsync(HttpRequestMessage request, Dictionary<string, string> requestParams, RequestType requestType, CancellationToken cancellationToken)
 		{
-			var binariesDalSupportingMediaService = getBinaries();
-			return await _mediaServiceHelper.ProcessRequestAsync(binariesDalSupportingMediaService, request, requestParams, requestType, cancellationToken);
+			return await _mediaServiceHelper.ProcessRequestAsync(getBinaries(), request, requestParams, requestType, cancellationToken);
 		}
 
 		private static IBinaries getBinaries()

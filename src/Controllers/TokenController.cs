@@ -26,8 +26,7 @@ namespace Renraro.APIService.Controllers
 				return BadRequest($"Invalid parameter 'shouldExpireIn'. Input value must be between {minimumSessionTokenValidDays} and {maximumSessionTokenValidDays}!");
 			}
 			int tokenLifetimeInHours = shouldExpireIn * 24;
-			var result = IssueToken(username, password, tokenLifetimeInHours);
-			return result;
+			return IssueToken(username, password, tokenLifetimeInHours);
 		}
 		
 		/// <summary>Issues a token</summary>
@@ -39,15 +38,14 @@ namespace Renraro.APIService.Controllers
 		{
 			if (credentials == null)
 			{
-				return BadRequest($"Credentials are incorrectly formatted.");
+				return BadRequest("Credentials are incorrectly formatted.");
 			}
 
 			if (string.Compare("password", credentials.grant_type, true) != 0)
 			{
-				return BadRequest($"Invalid grant_type.");
+				return BadRequest("Invalid grant_type.");
 			}
-			var result = IssueToken(credentials.Username, credentials.Password, 10);
-			return result;
+			return IssueToken(credentials.Username, credentials.Password, 10);
 		}
 
 		private IHttpActionResult IssueToken(string username, string password, int tokenLifetimeInHours)
@@ -59,8 +57,7 @@ namespace Renraro.APIService.Controllers
 			var sesInfo = SesInfoFactory.CreateSesInfoServiceUser(ConnectionStringSettings, username, password, true);
 			var tokenHelper = new TokenHelper(sesInfo, "Renraro.APIService", "Renraro.APIService");
 			var token = tokenHelper.CreateToken(sesInfo.CommonUserInfo, "Renraro.APIService", tokenLifetimeInHours);
-			var result = new NoStoreOkResult<RenraroJwtToken>(token, this);
-			return result;
+			return new NoStoreOkResult<RenraroJwtToken>(token, this);
 		}
 	}
 }
