@@ -11,8 +11,7 @@ namespace Renraro.APIService
     {
         public override async Task ProcessRequestAsync(HttpContext context)
         {
-            ReportServer server = new ReportServer();
-            await server.ProcessRequestAsync(context);
+            await new ReportServer().ProcessRequestAsync(context);
         }
 
         /// <summary>
